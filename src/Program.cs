@@ -1,0 +1,77 @@
+using System;
+using System.ComponentModel;
+using System.Net;
+using System.Threading;
+
+namespace AppDownloader
+{
+	internal class Program
+	{
+		private static void DownloadFileCompletedCallback(object sender, AsyncCompletedEventArgs e)
+		{
+			if (e.Cancelled || e.Error != null)
+			{
+				Console.WriteLine("Impossibile scaricare il file.");
+				downloadFailed = true;
+			}
+			downloadCompleted = true;
+		}
+
+		private static bool UpdateApplication()
+		{
+			bool success = true;
+			Console.WriteLine("Procedo con il download della nuova versione dell'updater." + Environment.NewLine);
+			for (int i = 0; i < APP_FILE_LIST.Length; i++)
+			{
+				downloadCompleted = false;
+				downloadFailed = false;
+				Console.WriteLine("Scarico il file: " + APP_FILE_LIST[i]);
+				int spinnerIndex = 0;
+				WebClient client = new WebClient();
+				Uri address = new Uri(BASE_URL + APP_FILE_LIST[i]);
+				client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompletedCallback);
+				client.DownloadFileAsync(address, APP_FILE_LIST[i]);
+				while (!downloadCompleted)
+				{
+					string[] spinner = new string[] { "\\", "|", "/", "|" };
+					Console.Write(spinner[spinnerIndex % 4] + "\r");
+					spinnerIndex++;
+					Thread.Sleep(200);
+				}
+				client.Dispose();
+				if (downloadFailed)
+				{
+					success = false;
+				}
+			}
+			return success;
+		}
+
+		[STAThread]
+		private static void Main(string[] args)
+		{
+			Thread.Sleep(1000);
+			bool result = UpdateApplication();
+			if (!result)
+			{
+				Console.WriteLine("Uno o più files non sono stati caricati correttamente, si prega di ritentare l'operazione in un secondo momento.");
+			}
+			else
+			{
+				Console.WriteLine("Aggiornamento effettuato con successo.");
+			}
+			Thread.Sleep(2000);
+		}
+
+		private static string BASE_URL = "http://downloads.example/patches/";
+
+		private static string[] APP_FILE_LIST = new string[]
+		{
+			"FLUpdater.exe",
+		};
+
+		private static bool downloadCompleted = false;
+
+		private static volatile bool downloadFailed = false;
+	}
+}
