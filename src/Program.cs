@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Net;
 using System.Threading;
 
@@ -30,7 +31,7 @@ namespace AppDownloader
 				WebClient client = new WebClient();
 				Uri address = new Uri(BASE_URL + APP_FILE_LIST[i]);
 				client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompletedCallback);
-				client.DownloadFileAsync(address, APP_FILE_LIST[i]);
+				client.DownloadFileAsync(address, APP_FILE_LIST[i] + ".tmp");
 				while (!downloadCompleted)
 				{
 					string[] spinner = new string[] { "\\", "|", "/", "|" };
@@ -41,7 +42,12 @@ namespace AppDownloader
 				client.Dispose();
 				if (downloadFailed)
 				{
+					File.Delete(APP_FILE_LIST[i] + ".tmp");
 					success = false;
+				}
+				else
+				{
+					File.Move(APP_FILE_LIST[i] + ".tmp", APP_FILE_LIST[i], true);
 				}
 			}
 			return success;

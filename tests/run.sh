@@ -14,10 +14,10 @@ for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; 
 passed=0
 failed=0
 
-# Runs the program in a new empty folder, as a user would, and keeps what it prints in out.
+# Runs the program in a new folder that holds the old updater, as a user would, and keeps what it prints in out.
 run()
 {
-	mkdir "$work/$1" && cd "$work/$1" && http_proxy=http://127.0.0.1:$port "$root/src/bin/Debug/net10.0/AppDownloader" | tee out
+	mkdir "$work/$1" && cd "$work/$1" && echo old > FLUpdater.exe && http_proxy=http://127.0.0.1:$port "$root/src/bin/Debug/net10.0/AppDownloader" | tee out
 }
 
 result()
@@ -31,7 +31,7 @@ result update $?
 
 rm "$work/srv/patches/FLUpdater.exe"
 run failure
-grep -q "Impossibile scaricare il file." out && grep -q "Uno o più files non sono stati caricati correttamente" out && ! grep -q "Aggiornamento effettuato" out
+grep -q "Impossibile scaricare il file." out && grep -q "Uno o più files non sono stati caricati correttamente" out && ! grep -q "Aggiornamento effettuato" out && [ "$(cat FLUpdater.exe)" = old ]
 result failure $?
 
 echo "$passed passed, $failed failed"
