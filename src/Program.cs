@@ -30,7 +30,7 @@ namespace AppDownloader
 				int spinnerIndex = 0;
 				WebClient client = new WebClient();
 				Uri address = new Uri(BASE_URL + APP_FILE_LIST[i]);
-				client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompletedCallback);
+				client.DownloadFileCompleted += DownloadFileCompletedCallback;
 				client.DownloadFileAsync(address, APP_FILE_LIST[i] + ".tmp");
 				while (!downloadCompleted)
 				{
