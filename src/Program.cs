@@ -35,7 +35,7 @@ namespace AppDownloader
 				while (!downloadCompleted)
 				{
 					string[] spinner = new string[] { "\\", "|", "/", "|" };
-					Console.Write(spinner[spinnerIndex % 4] + "\r");
+					Console.Write(spinner[spinnerIndex % spinner.Length] + "\r");
 					spinnerIndex++;
 					Thread.Sleep(200);
 				}
