@@ -57,8 +57,7 @@ namespace AppDownloader
 		private static void Main(string[] args)
 		{
 			Thread.Sleep(1000);
-			bool result = UpdateApplication();
-			if (!result)
+			if (!UpdateApplication())
 			{
 				Console.WriteLine("Uno o più files non sono stati caricati correttamente, si prega di ritentare l'operazione in un secondo momento.");
 			}
